@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
@@ -252,10 +255,9 @@ namespace SAFTv2
                             Cust.BillingAddress.PostalCode = Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("CPostalCliente")));
                             Cust.BillingAddress.Country = Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("Country")));
 
-                            // IndexOf(...) > 0 only matches when "CONS" or "CS" is not at the
-                            // start, so a tax ID that begins with those letters is kept. Empty or
-                            // matching IDs become the generic consumer number.
-                            if (Cust.CustomerTaxID.Trim().Length == 0 | Cust.CustomerTaxID.ToUpper().IndexOf("CONS") > 0 | Cust.CustomerTaxID.ToUpper().IndexOf("CS") > 0)
+                            // Empty IDs and IDs holding "CONS" or "CS" become the generic
+                            // consumer number.
+                            if (Cust.CustomerTaxID.Trim().Length == 0 | Cust.CustomerTaxID.ToUpper().IndexOf("CONS") >= 0 | Cust.CustomerTaxID.ToUpper().IndexOf("CS") >= 0)
                             {
                                 Cust.CustomerTaxID = "999999990";
                             }
@@ -294,7 +296,6 @@ namespace SAFTv2
                         }
 
                         // A document type with an inconsistent SAFT setup stops the whole export.
-                        // The reader is left open at this point.
                         if (!ValidoCFGDocSAFT(TipoDocID, TipoCDoc, DocSAFT))
                         {
                             return false;
@@ -389,14 +390,9 @@ namespace SAFTv2
                         DocSituacao = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("Facturado")));
 
                         // Facturado: 1 is normal, 2 is cancelled, 0 is open and aborts the export.
-                        // Any other value still keeps status N, set by default, and only these
-                        // documents add to TotalCredit or TotalDebit. Documents with status 1 or 2
-                        // are not added.
-                        if (DocSituacao == 1)
-                        {
-                            oOperation.InvoiceStatus = InvoiceStatus.N;
-                        }
-                        else if (DocSituacao == 2)
+                        // Any other value keeps status N, set by default, and every document that
+                        // is not cancelled adds to TotalCredit or TotalDebit.
+                        if (DocSituacao == 2)
                         {
                             oOperation.InvoiceStatus = InvoiceStatus.A;
                         }
@@ -456,9 +452,8 @@ namespace SAFTv2
 
                 objTipoDoc.Close();
 
-                // Adds ql.Count + 10 to the bar maximum even though the loop below runs cl.Count
-                // times. If cl is longer than ql + 10, setting Value beyond Maximum throws.
-                BarraV.Maximum = BarraV.Maximum + ql.Count + 10;
+                // One more step per current-account type, as the loop below runs cl.Count times.
+                BarraV.Maximum = BarraV.Maximum + cl.Count;
 
                 CountCC = 0;
 
@@ -658,8 +653,7 @@ namespace SAFTv2
                 }
 
                 // NumberOfEntries counts every document written, including cancelled ones. The
-                // totals only include documents with a status outside 1 and 2 (invoice pass) or
-                // not cancelled (current-account pass).
+                // totals only include documents that are not cancelled.
                 Docs.NumberOfEntries = Conversions.ToString(CountFI + CountCC);
                 Docs.TotalCredit = DocTotalCredit;
                 Docs.TotalDebit = DocTotalDebit;
@@ -667,8 +661,8 @@ namespace SAFTv2
             catch (SqlException e)
             {
 
-                // On any exception the reader is left open and the user sees which document was
-                // being processed (strDoc), or blank if none had started.
+                // On any exception the user sees which document was being processed (strDoc), or
+                // blank if none had started.
                 Resultado = false;
 
                 Interaction.MsgBox("Erro SQL em Documentos(" + strDoc + "):" + e.Message, MsgBoxStyle.OkOnly, null);
@@ -687,8 +681,199 @@ namespace SAFTv2
 
                 Interaction.MsgBox("Erro em Documento(" + strDoc + "):" + e.Message, MsgBoxStyle.OkOnly, null);
             }
+            finally
+            {
+                // Every way out closes the reader, so the window can export again.
+                if (objTipoDoc != null)
+                    objTipoDoc.Close();
+            }
 
             return Resultado;
+        }
+
+        private string m_Connect;
+
+        private SqlConnection m_Conn;
+
+        private string m_Empresa;
+
+        public frmSAFT(string Connect, string BaseDados, string Empresa)
+        {
+            InitializeComponent();
+            m_Connect = Connect;
+            m_Empresa = Empresa;
+            this.Text = My.MyProject.Application.Info.ProductName + " - " + Empresa + " (" + BaseDados + ")";
+            m_Conn = new SqlConnection(m_Connect);
+            m_Conn.Open();
+        }
+
+        private void AddInfo(string Texto)
+        {
+            lstInfo.Items.Add(Texto);
+            lstInfo.TopIndex = lstInfo.Items.Count - 1;
+            this.Refresh();
+        }
+
+        /// <summary>
+        /// A document type's setup is consistent when its refund kind (TipoCCDoc 1 or 3) matches
+        /// its SAFT type's: NC, TD and DA are the refund types.
+        /// </summary>
+        private bool ValidoCFGDocSAFT(int TipoDoc, int TipoCCDoc, int SAFT)
+        {
+            InvoiceType Tipo = GetDescritivoDocSAFT(SAFT);
+
+            if ((Tipo == InvoiceType.NC | Tipo == InvoiceType.TD | Tipo == InvoiceType.DA) == (TipoCCDoc == 1 | TipoCCDoc == 3))
+            {
+                return true;
+            }
+
+            Interaction.MsgBox("O Tipo de Documento " + TipoDoc.ToString() + " tem a configuração SAFT incoerente." + Constants.vbNewLine + "Processo cancelado.", MsgBoxStyle.OkOnly, null);
+
+            return false;
+        }
+
+        // SAFTTipoDoc 1 to 8 are FT, ND, NC, VD, TV, TD, AA and DA.
+        private InvoiceType GetDescritivoDocSAFT(int SAFT)
+        {
+            return (InvoiceType)SAFT;
+        }
+
+        /// <summary>
+        /// Reads the document's lines. ValorMercadoria comes in as the header's net amount and
+        /// goes back as the lines' sum; DocReferenciado says whether the two are equal.
+        /// </summary>
+        private bool PreencherLinhas(ref SourceDocumentsSalesInvoicesInvoiceLine[] Linhas, int DocID, bool DocIsRefund, DateTime DocData, ref decimal ValorMercadoria, ref bool DocReferenciado, decimal TaxRate)
+        {
+            decimal Soma;
+
+            Linhas = LerLinhas("SELECT CodArtigo, DescArtigo, Quantidade, PrecoUnitario, ValorLiquido FROM LinhaDocumento WHERE IdDocumento = @DocID ORDER BY IdLinhaDoc", DocID, DocIsRefund, DocData, TaxRate, out Soma);
+
+            if (Linhas == null)
+            {
+                return false;
+            }
+
+            DocReferenciado = decimal.Compare(Soma, ValorMercadoria) == 0;
+
+            ValorMercadoria = Soma;
+
+            return true;
+        }
+
+        /// <summary>
+        /// Reads the current-account document's lines, each a description and a net value.
+        /// TaxAmount becomes the tax they carry at TaxRate; a tax above DocTotal leaves it at -1
+        /// and returns false. DocReferenciado is only cleared, when lines and tax miss DocTotal.
+        /// </summary>
+        private bool PreencherLinhasCC(ref SourceDocumentsSalesInvoicesInvoiceLine[] Linhas, int DocID, bool DocIsRefund, DateTime DocData, decimal DocTotal, ref decimal TaxAmount, decimal TaxRate, ref bool DocReferenciado)
+        {
+            decimal Soma;
+
+            Linhas = LerLinhas("SELECT '' AS CodArtigo, DescLinhaCC AS DescArtigo, 1 AS Quantidade, ValorLinhaCC AS PrecoUnitario, ValorLinhaCC AS ValorLiquido FROM LINHACCORRENTE WHERE IDCC = @DocID ORDER BY IdLinhaCC", DocID, DocIsRefund, DocData, TaxRate, out Soma);
+
+            if (Linhas == null)
+            {
+                return false;
+            }
+
+            TaxAmount = Math.Round(Soma * TaxRate / 100, 2);
+
+            if (TaxAmount > DocTotal)
+            {
+                TaxAmount = decimal.MinusOne;
+
+                return false;
+            }
+
+            if (decimal.Compare(Soma + TaxAmount, DocTotal) != 0)
+            {
+                DocReferenciado = false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// One SAF-T line per row, numbered from 1, its net amount in CreditAmount for a refund and
+        /// DebitAmount otherwise. PreencherDocumentos still holds a reader open on m_Conn, so the
+        /// rows are read through a second connection. Returns null after a database error.
+        /// </summary>
+        private SourceDocumentsSalesInvoicesInvoiceLine[] LerLinhas(string SQL, int DocID, bool DocIsRefund, DateTime DocData, decimal TaxRate, out decimal Soma)
+        {
+            DataTable Tabela = new DataTable();
+
+            Soma = 0;
+
+            try
+            {
+                using (SqlDataAdapter Adaptador = new SqlDataAdapter(SQL, m_Connect))
+                {
+                    Adaptador.SelectCommand.Parameters.AddWithValue("@DocID", DocID);
+                    Adaptador.Fill(Tabela);
+                }
+            }
+            catch (SqlException e)
+            {
+                Interaction.MsgBox("Erro SQL em Linhas(" + DocID.ToString() + "):" + e.Message, MsgBoxStyle.OkOnly, null);
+
+                return null;
+            }
+
+            SourceDocumentsSalesInvoicesInvoiceLine[] Linhas = new SourceDocumentsSalesInvoicesInvoiceLine[Tabela.Rows.Count];
+
+            for (int i = 0; i <= Linhas.Length - 1; i++)
+            {
+                DataRow Linha = Tabela.Rows[i];
+                Linhas[i] = new SourceDocumentsSalesInvoicesInvoiceLine();
+                Linhas[i].LineNumber = (i + 1).ToString();
+                Linhas[i].ProductCode = Conversions.ToString("" + Linha["CodArtigo"]);
+                Linhas[i].ProductDescription = Conversions.ToString("" + Linha["DescArtigo"]);
+                Linhas[i].Quantity = Conversions.ToDecimal(Linha["Quantidade"]);
+                Linhas[i].UnitPrice = Conversions.ToDecimal(Linha["PrecoUnitario"]);
+                Linhas[i].TaxPointDate = DocData;
+                Linhas[i].Description = Linhas[i].ProductDescription;
+                Linhas[i].Tax = new Tax();
+                Linhas[i].Tax.TaxPercentage = TaxRate;
+                Linhas[i].Item = Conversions.ToDecimal(Linha["ValorLiquido"]);
+                Linhas[i].ItemElementName = DocIsRefund ? ItemChoiceType.CreditAmount : ItemChoiceType.DebitAmount;
+                Soma = Soma + Linhas[i].Item;
+            }
+
+            return Linhas;
+        }
+
+        // Writes the period's sales invoices to SAFT_<Empresa>_<start>_<end>.xml in the working folder.
+        private void btnExportar_Click(object sender, EventArgs e)
+        {
+            object[] Item = new object[0];
+
+            SourceDocumentsSalesInvoices Docs = new SourceDocumentsSalesInvoices();
+
+            if (!PreencherDocumentos(ref Item, ref Docs))
+            {
+                return;
+            }
+
+            AuditFile Ficheiro = new AuditFile();
+            Ficheiro.Header = new Header();
+            Ficheiro.Header.AuditFileVersion = "1.04_01";
+            Ficheiro.Header.CompanyName = m_Empresa;
+            Ficheiro.Header.StartDate = DataInicial.Value.Date;
+            Ficheiro.Header.EndDate = DataFinal.Value.Date;
+            Ficheiro.Header.DateCreated = DateTime.Today;
+            Ficheiro.MasterFiles = new MasterFiles();
+            Ficheiro.MasterFiles.Items = Item;
+            Ficheiro.SourceDocuments = new SourceDocuments();
+            Ficheiro.SourceDocuments.SalesInvoices = Docs;
+
+            string Nome = "SAFT_" + m_Empresa + "_" + DataInicial.Value.ToString("yyyyMMdd") + "_" + DataFinal.Value.ToString("yyyyMMdd") + ".xml";
+
+            using (StreamWriter Escritor = new StreamWriter(Nome, false, Encoding.GetEncoding(1252)))
+            {
+                new XmlSerializer(typeof(AuditFile)).Serialize(Escritor, Ficheiro);
+            }
+
+            AddInfo("Ficheiro gravado: " + Path.GetFullPath(Nome));
         }
     }
 }
