@@ -559,6 +559,10 @@ namespace SAFTv2
 
                         oOperation.SystemEntryDate = Conversions.ToDate("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("RegistoSys")));
 
+                        oOperation.Hash = "0";
+
+                        oOperation.Period = Conversions.ToString(Conversions.ToDate("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("DataEmissao"))).Month);
+
                         if (DateTime.Compare(Conversions.ToDate("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("DataEmissao"))), new DateTime(2008, 6, 30)) <= 0)
                         {
                             TaxRate = 21;

@@ -88,6 +88,7 @@ namespace SAFTv2.Tests
             List<XElement> Docs = Xml.Descendants(NS + "Invoice").ToList();
             Assert.Equal(new[] { "1 FT/1", "1 FT/2", "1 FT/3", "3 NC/1", "2 ND/1", "6 TD/1" }, Docs.Select(d => (string)d.Element(NS + "InvoiceNo")));
             Assert.Equal(new[] { "N", "N", "A", "N", "N", "N" }, Docs.Select(d => (string)d.Element(NS + "InvoiceStatus")));
+            Assert.All(Docs, d => Assert.Equal("0 1", (string)d.Element(NS + "Hash") + " " + (string)d.Element(NS + "Period")));
             // The extra customers; a tax ID that begins with CONS becomes the consumer's number.
             Assert.Equal(new[] { "2_2 999999990", "2-11 999888777" }, Xml.Descendants(NS + "Customer").Select(c => c.Element(NS + "CustomerID").Value + " " + c.Element(NS + "CustomerTaxID").Value));
             Assert.Equal(new[] { "1", "2_2", "1", "1", "1", "2-11" }, Docs.Select(d => (string)d.Element(NS + "CustomerID")));
