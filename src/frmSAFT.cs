@@ -68,7 +68,7 @@ namespace SAFTv2
 
             string StrTXT;
 
-            long IDTipoDoc;
+            int IDTipoDoc;
 
             // Lists the document types that appear in the customer current account (TipoEntidadeCC
             // = 1) with a SAFT type from 1 to 8. Their invoices are then read from Documento.
@@ -158,7 +158,7 @@ namespace SAFTv2
                 {
                     IDTipoDoc = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdTipoDoc")));
 
-                    ql.Add((int)IDTipoDoc);
+                    ql.Add(IDTipoDoc);
                 }
 
                 objTipoDoc.Close();
@@ -234,7 +234,7 @@ namespace SAFTv2
 
                         EntNifE = Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("NIFE")));
 
-                        EntID = Conversions.ToInteger(Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdEntidade"))));
+                        EntID = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdEntidade")));
 
                         // When the document's tax number differs from the customer record's, the
                         // document gets its own customer entry. Its key is
@@ -447,7 +447,7 @@ namespace SAFTv2
                 {
                     IDTipoDoc = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdTipoDoc")));
 
-                    cl.Add((int)IDTipoDoc);
+                    cl.Add(IDTipoDoc);
                 }
 
                 objTipoDoc.Close();
@@ -512,7 +512,7 @@ namespace SAFTv2
 
                         EntNifE = Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("NIFE")));
 
-                        EntID = Conversions.ToInteger(Conversions.ToString("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdEntidade"))));
+                        EntID = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdEntidade")));
 
                         if (Operators.CompareString(EntNif, EntNifE, false) != 0) // Diferente entre pagador e facturar
                         {
