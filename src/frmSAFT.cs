@@ -409,13 +409,11 @@ namespace SAFTv2
 
                             if (DocIsRefund)
                             {
-                                // The column is TotNET. It is read as "TotNet", which works
-                                // because GetOrdinal falls back to a case-insensitive match.
-                                DocTotalCredit = DocTotalCredit + Conversions.ToDecimal("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("TotNet")));
+                                DocTotalCredit = DocTotalCredit + Conversions.ToDecimal("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("TotNET")));
                             }
                             else
                             {
-                                DocTotalDebit = DocTotalDebit + Conversions.ToDecimal("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("TotNet")));
+                                DocTotalDebit = DocTotalDebit + Conversions.ToDecimal("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("TotNET")));
                             }
                         }
 
