@@ -127,9 +127,9 @@ namespace SAFTv2
 
             ValorMercadoria = 0;
 
-            List<int> ql = new List<int>();
+            List<int> TiposFT = new List<int>();
 
-            List<int> cl = new List<int>();
+            List<int> TiposCC = new List<int>();
 
             IDTipoDoc = 0;
 
@@ -158,7 +158,7 @@ namespace SAFTv2
                 {
                     IDTipoDoc = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdTipoDoc")));
 
-                    ql.Add(IDTipoDoc);
+                    TiposFT.Add(IDTipoDoc);
                 }
 
                 objTipoDoc.Close();
@@ -170,14 +170,14 @@ namespace SAFTv2
 
                 // The bar counts one step per document type. It is raised again before the
                 // current-account pass.
-                BarraV.Maximum = ql.Count;
+                BarraV.Maximum = TiposFT.Count;
 
                 CountFI = 0;
 
-                for (LinhaI = 0; LinhaI <= ql.Count - 1; LinhaI++)
+                for (LinhaI = 0; LinhaI <= TiposFT.Count - 1; LinhaI++)
                 {
 
-                    AddInfo("Passar (FT) TipoDocID = " + ql[LinhaI].ToString());
+                    AddInfo("Passar (FT) TipoDocID = " + TiposFT[LinhaI].ToString());
 
                     StrTXT = "SELECT TipoDoc, TipoCCDoc, SAFT, Serie,  IdDocumento, D.IdEntidade, TxtNumDocumento, NumDocumento as Numero, " +
                         "  ISNULL(NomePais,'PT') AS Country,  TotDoc, TotIva, TotDoc - TotIva AS TotNET, " +
@@ -200,7 +200,7 @@ namespace SAFTv2
                     Cmd.CommandTimeout = iTimeOut;
                     Cmd.CommandType = CommandType.Text;
                     Cmd.Parameters.Clear();
-                    Cmd.Parameters.AddWithValue("@IdTipoDoc", ql[LinhaI]);
+                    Cmd.Parameters.AddWithValue("@IdTipoDoc", TiposFT[LinhaI]);
                     // Dates are sent as yyyy-MM-dd strings and compared against DataEmiDocumento,
                     // so both range ends count. If that column holds a time part, rows later than
                     // midnight on the final day fall outside the range.
@@ -445,20 +445,20 @@ namespace SAFTv2
                 {
                     IDTipoDoc = Conversions.ToInteger("" + objTipoDoc.GetValue(objTipoDoc.GetOrdinal("IdTipoDoc")));
 
-                    cl.Add(IDTipoDoc);
+                    TiposCC.Add(IDTipoDoc);
                 }
 
                 objTipoDoc.Close();
 
-                // One more step per current-account type, as the loop below runs cl.Count times.
-                BarraV.Maximum = BarraV.Maximum + cl.Count;
+                // One more step per current-account type, as the loop below runs TiposCC.Count times.
+                BarraV.Maximum = BarraV.Maximum + TiposCC.Count;
 
                 CountCC = 0;
 
-                for (LinhaI = 0; LinhaI <= cl.Count - 1; LinhaI++)
+                for (LinhaI = 0; LinhaI <= TiposCC.Count - 1; LinhaI++)
                 {
 
-                    AddInfo("Passar (CC) TipoDocID = " + cl[LinhaI].ToString());
+                    AddInfo("Passar (CC) TipoDocID = " + TiposCC[LinhaI].ToString());
 
                     // For current-account records, TotDoc is ValorDebCC when TipoLancCC is 1 or 3
                     // and ValorCreCC otherwise. Tax is not read here; PreencherLinhasCC derives it
@@ -481,7 +481,7 @@ namespace SAFTv2
                     Cmd.CommandTimeout = iTimeOut;
                     Cmd.CommandType = CommandType.Text;
                     Cmd.Parameters.Clear();
-                    Cmd.Parameters.AddWithValue("@IdTipoDoc", cl[LinhaI]);
+                    Cmd.Parameters.AddWithValue("@IdTipoDoc", TiposCC[LinhaI]);
                     Cmd.Parameters.AddWithValue("@DataInicial", this.DataInicial.Value.ToString("yyyy-MM-dd"));
                     Cmd.Parameters.AddWithValue("@DataFinal", this.DataFinal.Value.ToString("yyyy-MM-dd"));
                     objTipoDoc = Cmd.ExecuteReader();
